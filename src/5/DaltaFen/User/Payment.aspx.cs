@@ -290,7 +290,7 @@ namespace EvreTix.WebSite.User
         }
         protected void DropDownList1_SelectedIndexChanged(object sender, EventArgs e)
         {
-            Response.Redirect("PaymentNotSend.aspx?Currentpage=" + this.DropDownList1.SelectedValue);
+            Response.Redirect("Payment.aspx?Currentpage=" + this.DropDownList1.SelectedValue);
         }
     }
 }
