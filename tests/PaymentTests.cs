@@ -113,7 +113,7 @@ namespace EvreTix.Tests
         public void MoveBackSetsOrderToNotSent()
         {
             int area = Area(gm), plat = Plat(gm);
-            string num = Order(gm, area, plat);
+            string num = Order(gm, area, plat), others = Order(gm + 100000, area, plat);
             Site.Login(client, gm);
 
             string page = Site.Get(client, Page + "?paymentNum=" + num);
@@ -121,6 +121,8 @@ namespace EvreTix.Tests
             Assert.Contains("转入未发送订单成功！", page);
             Assert.Empty(Listed(page));
             Assert.Equal(0, Site.Id($"select IsSend from GM_Pay where PaymentNum = '{num}'"));
+            Assert.DoesNotContain("转入未发送订单成功！", Site.Get(client, Page + "?paymentNum=" + others));
+            Assert.Equal(2, Site.Id($"select IsSend from GM_Pay where PaymentNum = '{others}'"));
         }
     }
 }

@@ -62,18 +62,20 @@ namespace EvreTix.Tests
             Assert.Contains(">100元<", page);
             Assert.Equal("1 15173支付方式--即时到账 true", Row($"select Status || ' ' || PlatformInfo || ' ' || (SuccessTime > now() - interval '1 minute') from Payment where PaymentNum = '{num}'"));
             Assert.Equal("1 0", Row($"select Status || ' ' || IsHidden from GM_Pay where PaymentNum = '{num}'"));
+            Assert.Contains("支付成功！", Return(num, area));
+            Assert.Equal("1", Row($"select count(*) from GmSql where ExecuteGid = {area}"));
         }
 
         [Fact]
-        public void WrongSignOrFailureCodeReleasesPaymentAndOrder()
+        public void FailureCodeReleasesPaymentAndOrderButWrongSignLeavesThem()
         {
             int area = Area();
             string wrongSign = Order(area), failed = Order(area);
 
             Assert.Contains("支付失败！", Return(wrongSign, area, signKey: "forged"));
             Assert.Contains("15173支付返回支付失败！", Return(failed, area, result: "3"));
-            Assert.Equal("0", Row($"select count(*) from Payment where PaymentNum in ('{wrongSign}', '{failed}')"));
-            Assert.Equal("0", Row($"select count(*) from GM_Pay where PaymentNum in ('{wrongSign}', '{failed}')"));
+            Assert.Equal(wrongSign, Row($"select string_agg(PaymentNum, ',') from Payment where PaymentNum in ('{wrongSign}', '{failed}')"));
+            Assert.Equal(wrongSign + " 0", Row($"select string_agg(PaymentNum || ' ' || Status, ',') from GM_Pay where PaymentNum in ('{wrongSign}', '{failed}')"));
         }
 
         string Queued(int condition, int points, string fee)
@@ -92,18 +94,18 @@ namespace EvreTix.Tests
             Assert.Equal("", Queued(1, 49, "100"));
         }
 
-        /// <summary>Pays a new order in an area that has 100 paid an hour ago, and returns its IsHidden.</summary>
+        /// <summary>Pays a new order in an area that has 100 paid a minute ago, and returns its IsHidden.</summary>
         int PayAfterHistory(int area, bool hiddenTwoDaysAgo = false)
         {
-            Order(area, status: 1);
+            Order(area, status: 1, payTime: "now() - interval '1 minute'");
             if (hiddenTwoDaysAgo) Order(area, status: 1, hidden: 1, payTime: "now() - interval '2 days'");
             string num = Order(area, payTime: "now()");
             Return(num, area);
             return Site.Id($"select IsHidden from GM_Pay where PaymentNum = '{num}'");
         }
 
-        static string Rules(int ratio, int money) =>
-            $"<GameConfig><isopen>open</isopen><ratio>{ratio}</ratio><doff>1</doff><unit>day</unit><distance>1</distance><type>0</type><degree>5</degree><money>{money}</money></GameConfig>";
+        static string Rules(int ratio, int money, string unit = "day") =>
+            $"<GameConfig><isopen>open</isopen><ratio>{ratio}</ratio><doff>1</doff><unit>{unit}</unit><distance>1</distance><type>0</type><degree>5</degree><money>{money}</money></GameConfig>";
 
         [Fact]
         public void OrdersAreHiddenByTheAreasRulesElseGameConfig()
@@ -118,6 +120,7 @@ namespace EvreTix.Tests
             Assert.Equal(0, PayAfterHistory(Area(doff: 1, rules: Rules(20, 1000))));
             Assert.Equal(0, PayAfterHistory(Area(doff: 1, rules: Rules(50, 100)), hiddenTwoDaysAgo: true));
             Assert.Equal(1, PayAfterHistory(Area(doff: 1, rules: Rules(60, 100)), hiddenTwoDaysAgo: true));
+            Assert.Equal(1, PayAfterHistory(Area(doff: 1, rules: Rules(60, 100, "hour")), hiddenTwoDaysAgo: true));
         }
     }
 }

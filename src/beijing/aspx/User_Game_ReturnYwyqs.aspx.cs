@@ -53,6 +53,7 @@ public partial class User_Game_ReturnYwyqs : System.Web.UI.Page
 
 
           m_GM_Pay = b_GM_Pay.GetPayBypmn(v_oid);
+          bool paidBefore = m_GM_Pay.Status == 1;//已支付的订单重复返回时不再处理
           
 
 
@@ -67,11 +68,6 @@ public partial class User_Game_ReturnYwyqs : System.Web.UI.Page
         {
              Status = "支付失败！";
              m_GM_Pay.Status = 0;
-             
-             ////释放之前创建的支付信息，以便用户重新支付操作
-             pay.Del(pinfo.PaymentID);
-
-             b_GM_Pay.GetDelete(m_GM_Pay.PayID); 
 
         }
         else
@@ -81,7 +77,7 @@ public partial class User_Game_ReturnYwyqs : System.Web.UI.Page
                 
                  case "0":
                     Status = "支付成功！";
-
+                    if (paidBefore) break;
 
                     pinfo.Status = 1;
                     pinfo.PlatformInfo = "15173支付方式--即时到账";
@@ -132,7 +128,7 @@ public partial class User_Game_ReturnYwyqs : System.Web.UI.Page
 
 
         
-        if (m_GM_Pay.Status == 1)
+        if (m_GM_Pay.Status == 1 && !paidBefore)
         {
             B_Game_Area area = new B_Game_Area();
             M_Game_Area m_Game_Area = area.searchGArea(AreaID);
@@ -239,7 +235,7 @@ public partial class User_Game_ReturnYwyqs : System.Web.UI.Page
                     }
                 }
                 int doffInt = int.Parse(doff);
-                int leaveInt = 0;
+                long leaveInt = 0;
                 int minus = 0 - doffInt;
                 DateTime firstPayTime = System.DateTime.MinValue;
                 if (unit != "")
@@ -252,15 +248,15 @@ public partial class User_Game_ReturnYwyqs : System.Web.UI.Page
                             break;
                         case "hour":
                             firstPayTime = DateTime.Now.AddHours(minus);
-                            leaveInt = DateTime.Now.Subtract(lastPayTime).Hours;
+                            leaveInt = (long)DateTime.Now.Subtract(lastPayTime).TotalHours;
                             break;
                         case "minute":
                             firstPayTime = DateTime.Now.AddMinutes(minus);
-                            leaveInt = DateTime.Now.Subtract(lastPayTime).Minutes;
+                            leaveInt = (long)DateTime.Now.Subtract(lastPayTime).TotalMinutes;
                             break;
                         case "sec":
                             firstPayTime = System.DateTime.Now.AddSeconds(minus);
-                            leaveInt = DateTime.Now.Subtract(lastPayTime).Seconds;
+                            leaveInt = (long)DateTime.Now.Subtract(lastPayTime).TotalSeconds;
                             break;
                     }
                 }

@@ -284,6 +284,7 @@ namespace EvreTix.WebSite.User
             B_GM_Pay bg = new B_GM_Pay();
             M_GM_Pay m=new M_GM_Pay();
             m = bg.GetPayBypmn(paymentNum);
+            if (m.GMID != mu.UserID) return;
             m.IsSend = 0;
             bg.InsertUpdate(m);
              Response.Write("<script>alert('转入未发送订单成功！');</script>");
