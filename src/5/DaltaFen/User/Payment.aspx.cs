@@ -39,21 +39,18 @@ namespace EvreTix.WebSite.User
 
 
 
-                B_Game_Area bll1 = new B_Game_Area();
-                M_Game_Area m = new M_Game_Area();
-                DataTable dt = new DataTable();
-                dt = bll.SelectOrder(" where GMID=" + mu.UserID + " and Status=1 and IsHidden=0 and IsSend =2");
+                B_Game_Area barea = new B_Game_Area();
+                DataTable dt = bll.SelectOrder(" where GMID=" + mu.UserID + " and Status=1 and IsHidden=0 and IsSend =2");
                 int groupid = buser.GetUserByUserID(mu.UserID).GroupID;
-                B_PayPlat bay = new B_PayPlat();
-                payPlat.DataSource = bay.GetPayPlatByGroup(groupid);
+                B_PayPlat bplat = new B_PayPlat();
+                payPlat.DataSource = bplat.GetPayPlatByGroup(groupid);
                 payPlat.DataBind();
                 payPlat.Items.Add(new ListItem("所有支付方式", "0", true));
                 payPlat.SelectedValue = "0";
-                DataTable t=new  DataTable();
-                t=bll1.searchAreaByGMID(mu.UserID);
-                if (t != null && t.Rows.Count > 0)
+                DataTable areas=barea.searchAreaByGMID(mu.UserID);
+                if (areas != null && areas.Rows.Count > 0)
                 {
-                    Area.DataSource = t;
+                    Area.DataSource = areas;
                     Area.DataBind();
                     Area.Items.Add(new ListItem("所有分区", "0", true));
                     Area.SelectedValue = "0";
@@ -64,8 +61,7 @@ namespace EvreTix.WebSite.User
                 }
                 if (Request.QueryString["Currentpage"] != null)
                 {
-                    string Currentpage = Request.QueryString["Currentpage"];
-                    DropDownList1.SelectedValue = Currentpage;
+                    DropDownList1.SelectedValue = Request.QueryString["Currentpage"];
 
                 }
             }
@@ -106,14 +102,13 @@ namespace EvreTix.WebSite.User
                 where += " and PayTime<='" + Convert.ToDateTime(endDate.Text) + "'";
             }
 
-            DataTable dt = new DataTable();
-            dt = bll.SelectOrder(where);
+            DataTable dt = bll.SelectOrder(where);
             if (dt != null)
             {
                 Bind(dt);
             }
         }
-        private void Bind(System.Data.DataTable dd)
+        private void Bind(System.Data.DataTable dt)
         {
             int CurrentPage;
             if (Request.Form["DropDownList1"] != null)
@@ -125,7 +120,6 @@ namespace EvreTix.WebSite.User
                 CurrentPage = Convert.ToInt32(Request.QueryString["CurrentPage"]);
             }
             if (CurrentPage <= 0)CurrentPage = 1;
-            System.Data.DataTable dt = dd;
             System.Web.UI.WebControls.PagedDataSource pds = new System.Web.UI.WebControls.PagedDataSource();
             pds.DataSource = dt.DefaultView;
             pds.AllowPaging = true;
@@ -134,14 +128,12 @@ namespace EvreTix.WebSite.User
             gvCard.DataSource = pds;
             gvCard.DataBind();
             Allnum.Text = dt.DefaultView.Count.ToString();
-            int Totle = pds.PageCount;
-            int currt = pds.CurrentPageIndex;
+            int pageCount = pds.PageCount;
             int UpPage = CurrentPage - 1;
             int Nextpage = CurrentPage + 1;
-            int endpage = Totle;
-            if (Totle <= CurrentPage)
+            if (pageCount <= CurrentPage)
             {
-                Nextpage = Totle;
+                Nextpage = pageCount;
                 Downpage.Enabled = false;
             }
             else
@@ -160,13 +152,13 @@ namespace EvreTix.WebSite.User
             Toppage.Text = "<a href=?Currentpage=0>首页</a>";
             this.Nextpage.Text = "<a href=?Currentpage=" + UpPage.ToString() + ">上一页</a>";
             Downpage.Text = "<a href=?Currentpage=" + Nextpage.ToString() + ">下一页</a>";
-            Endpage.Text = "<a href=?Currentpage=" + endpage.ToString() + ">尾页</a>";
+            Endpage.Text = "<a href=?Currentpage=" + pageCount.ToString() + ">尾页</a>";
             Nowpage.Text = CurrentPage.ToString();
-            PageSize.Text = Totle.ToString();
+            PageSize.Text = pageCount.ToString();
             pagess.Text = pds.PageSize.ToString();
             if (!Page.IsPostBack)
             {
-                for (int i = 1; i <= Totle; i++)
+                for (int i = 1; i <= pageCount; i++)
                 {
                     DropDownList1.Items.Add(i.ToString());
                 }
@@ -282,8 +274,7 @@ namespace EvreTix.WebSite.User
         public void SendTo(string paymentNum)
         {
             B_GM_Pay bg = new B_GM_Pay();
-            M_GM_Pay m=new M_GM_Pay();
-            m = bg.GetPayBypmn(paymentNum);
+            M_GM_Pay m = bg.GetPayBypmn(paymentNum);
             if (m.GMID != mu.UserID) return;
             m.IsSend = 0;
             bg.InsertUpdate(m);
