@@ -25,7 +25,7 @@ public partial class User_Game_ReturnYwyqs : System.Web.UI.Page
     private string Status = "";
     M_PayPlat plat = new M_PayPlat();
     M_Payment pinfo = new M_Payment();
-    B_Game gll = new B_Game();
+    B_Game b_Game = new B_Game();
     B_GM_Pay b_GM_Pay = new B_GM_Pay();
     B_Game_Area b_Game_Area = new B_Game_Area();
     M_GM_Pay m_GM_Pay = new M_GM_Pay();
@@ -34,22 +34,21 @@ public partial class User_Game_ReturnYwyqs : System.Web.UI.Page
         string stateCode =Request.QueryString["pay_result"];
         string transid =Request.QueryString["transaction_id"];
         string mchid =Request.QueryString["bargainor_id"];
-        string payplatid =Request.QueryString["sp_billno"];
+        string billNo =Request.QueryString["sp_billno"];
         string subPlat=Request.QueryString["pay_info"];
         string v_amount =Request.QueryString["total_fee"];
         string other =Request.QueryString["attach"];
         string agent=Request.QueryString["zidy_code"];
         string sign = Request.QueryString["sign"];
         this.v_amount = v_amount;
-        string other2 = other;
-        string[] attach = other2.Split(new string[] { "{payonleysplit}" }, StringSplitOptions.None);
+        string[] attach = other.Split(new string[] { "{payonleysplit}" }, StringSplitOptions.None);
         int gPlatID =Convert.ToInt32(attach[0]);
         int memberID = Convert.ToInt32(attach[1]);
         int AreaID = Convert.ToInt32(attach[2]);
         string IsOnline = attach[3];
 
         int gmID = b_Game_Area.getGMIDByAreaID(AreaID);
-          v_oid =payplatid;
+          v_oid =billNo;
 
 
           m_GM_Pay = b_GM_Pay.GetPayBypmn(v_oid);
@@ -60,9 +59,9 @@ public partial class User_Game_ReturnYwyqs : System.Web.UI.Page
         plat = bll.GetPayPlatByid(gPlatID);
         pinfo = pay.GetPaymentByName(v_oid);
 
-        string md5 = plat.MD5Key;
+        string md5Key = plat.MD5Key;
         
-        string signOrgStr = "pay_result=" + stateCode + "&bargainor_id=" + mchid + "&sp_billno=" + payplatid + "&total_fee=" + v_amount + "&attach=" + other + "&key=" + md5; 
+        string signOrgStr = "pay_result=" + stateCode + "&bargainor_id=" + mchid + "&sp_billno=" + billNo + "&total_fee=" + v_amount + "&attach=" + other + "&key=" + md5Key; 
         string sign1 = StringHelper.MD5(signOrgStr);
         if (sign != sign1.ToUpper())
         {
@@ -148,8 +147,7 @@ public partial class User_Game_ReturnYwyqs : System.Web.UI.Page
                     break;
                 case 1:
                     M_GM_Pay gmPay = b_GM_Pay.GetPayBypmn(v_oid);
-                    int Points = gmPay.Points;
-                    if (DataConverter.CLng(Points) >= point)
+                    if (gmPay.Points >= point)
                     {
                         B_GmSql bsql = new B_GmSql();
                         M_GmSql msql = new M_GmSql();
@@ -181,7 +179,7 @@ public partial class User_Game_ReturnYwyqs : System.Web.UI.Page
     private int GetHidden(int areaID, int GMID)
     {
         int gID = b_Game_Area.searchGArea(areaID).gID;
-        DataTable dt = gll.searchGame(gID);
+        DataTable dt = b_Game.searchGame(gID);
         if (dt != null && dt.Rows.Count > 0 && dt.Rows[0]["Doff"].ToString() == "1")
         {
             string xm = b_Game_Area.searchGArea(areaID).Rules;
@@ -275,8 +273,8 @@ public partial class User_Game_ReturnYwyqs : System.Web.UI.Page
                     if (moneyDou <= sumAmount)
                     {
                         DataTable dt2 = b_GM_Pay.Select_Where("ishidden=1 and Status=1 and AreaID=" + areaID + " and GMID=" + GMID + "", "*", "");
-                        double degree2 = 0 - DataConverter.CDouble(distance);
-                        DateTime NextCheckTime = System.DateTime.Now.AddDays(degree2);
+                        double minusDistance = 0 - DataConverter.CDouble(distance);
+                        DateTime NextCheckTime = System.DateTime.Now.AddDays(minusDistance);
                         DataRow[] NextCheckRow2 = dt2.Select("PayTime<'" + System.DateTime.Now.ToString() + "' and PayTime>'" + NextCheckTime.ToString() + "'");
                         if (NextCheckRow2.Length < int.Parse(degree))
                         {
@@ -318,11 +316,11 @@ public partial class User_Game_ReturnYwyqs : System.Web.UI.Page
         try
         {
             string path = System.Web.HttpContext.Current.Server.MapPath("../../config/GameConfig.config");
-            string xmlUrl = FileSystemObject.ReadFile(path);
-            if (xmlUrl != "")
+            string xml = FileSystemObject.ReadFile(path);
+            if (xml != "")
             {
                 XmlDocument doc = new System.Xml.XmlDocument();
-                doc.LoadXml(xmlUrl);
+                doc.LoadXml(xml);
                 XmlNode root = doc.SelectSingleNode("GameConfig");                
 
                 string node = root.SelectSingleNode(Nodetree).InnerText;
@@ -342,11 +340,10 @@ public partial class User_Game_ReturnYwyqs : System.Web.UI.Page
     {
         try
         {
-            string xmlUrl = XmlContent;
-            if (xmlUrl != "")
+            if (XmlContent != "")
             {
                 XmlDocument doc = new System.Xml.XmlDocument();
-                doc.LoadXml(xmlUrl);
+                doc.LoadXml(XmlContent);
                 XmlNode root = doc.SelectSingleNode("GameConfig");
 
                 string node = root.SelectSingleNode(Nodetree).InnerText;
